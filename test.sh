@@ -10,6 +10,7 @@ command -v mono >/dev/null || missing+=(mono-devel)
 command -v xvfb-run >/dev/null || missing+=(xvfb)
 command -v mariadbd >/dev/null || missing+=(mariadb-server)
 [ -x /usr/lib/postgresql/15/bin/initdb ] || missing+=(postgresql)
+dpkg -s libsqlite3-0 >/dev/null 2>&1 || missing+=(libsqlite3-0)
 if [ ${#missing[@]} -gt 0 ]; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y "${missing[@]}"
