@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 
@@ -7,7 +6,6 @@ namespace DB_Health_Gen
 {
     public class Postgres_Monitor_Extn_Requirement : Form
     {
-        private IContainer components;
         private Label label1;
         private Button button_ok;
 
@@ -20,15 +18,6 @@ namespace DB_Health_Gen
         private void button_ok_Click(object sender, EventArgs e)
         {
             this.Close();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

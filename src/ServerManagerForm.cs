@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Windows.Forms;
 using System.Data.SQLite;
 using System.Drawing;
@@ -10,7 +9,6 @@ namespace ServerManager
     public class ServerManagerForm : Form
     {
         private SQLiteConnection dbConnection;
-        private IContainer components;
         private Panel panel1;
         private Button button_AddServer;
         private Button button_AppSettings;
@@ -65,7 +63,6 @@ namespace ServerManager
         {
             if (disposing)
             {
-                components?.Dispose();
                 dbConnection?.Dispose();
             }
             base.Dispose(disposing);
