@@ -50,7 +50,6 @@ runuser -u postgres -- "$pg/initdb" -D "$run/pg" -U "$DBHG_PG_USER" --pwfile="$r
   --auth-local=trust --auth-host=scram-sha-256 >/dev/null
 runuser -u postgres -- "$pg/pg_ctl" -D "$run/pg" -l "$run/pgrun/pg.log" -w \
   -o "-p $DBHG_PG_PORT -k $run/pgrun -c listen_addresses=127.0.0.1" start >/dev/null
-runuser -u postgres -- "$pg/createdb" -h "$run/pgrun" -p "$DBHG_PG_PORT" -U "$DBHG_PG_USER" "$DBHG_PG_USER"
 
 python3 stubs/tds_server.py --port "$DBHG_MSSQL_PORT" --user "$DBHG_MSSQL_USER" --password "$DBHG_MSSQL_PASSWORD" &
 pids+=($!)

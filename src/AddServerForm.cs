@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Data.SQLite;
 using System.Drawing;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace DB_Health_Gen
 {
@@ -62,10 +64,10 @@ namespace DB_Health_Gen
 
                     if (string.IsNullOrWhiteSpace(textBox_Port.Text) || textBox_Port.Text=="1433")
                     {
-                        connectionString = $"Server={serverNameTextBox.Text};User ID={usernameTextBox.Text};Password={passwordTextBox.Text};Trusted_Connection=False;";
+                        connectionString = new SqlConnectionStringBuilder { ["Server"] = serverNameTextBox.Text, ["User ID"] = usernameTextBox.Text, ["Password"] = passwordTextBox.Text, ["Trusted_Connection"] = false }.ConnectionString;
                     }
                     else
-                        connectionString = $"Server={serverNameTextBox.Text},{textBox_Port.Text};User ID={usernameTextBox.Text};Password={passwordTextBox.Text};Trusted_Connection=False;";
+                        connectionString = new SqlConnectionStringBuilder { ["Server"] = $"{serverNameTextBox.Text},{textBox_Port.Text}", ["User ID"] = usernameTextBox.Text, ["Password"] = passwordTextBox.Text, ["Trusted_Connection"] = false }.ConnectionString;
 
                     using (SqlConnection sqlConnection = new SqlConnection(connectionString))
                     {
@@ -77,7 +79,7 @@ namespace DB_Health_Gen
                 {
                     engineType = "MySQL";
                     // Attempt to connect to MySQL
-                    string connectionString = $"Server={serverNameTextBox.Text};Port={textBox_Port.Text};Uid={usernameTextBox.Text};Pwd={passwordTextBox.Text};";
+                    string connectionString = new MySqlConnectionStringBuilder { ["Server"] = serverNameTextBox.Text, ["Port"] = textBox_Port.Text, ["Uid"] = usernameTextBox.Text, ["Pwd"] = passwordTextBox.Text }.ConnectionString;
                     using (MySqlConnection sqlConnection = new MySqlConnection(connectionString))
                     {
                         sqlConnection.Open();
@@ -87,7 +89,7 @@ namespace DB_Health_Gen
                 else if (radioButtonpostgres.Checked)
                 {
                     engineType = "PostgreSQL";
-                    string connectionString = $"Host={serverNameTextBox.Text};Port={textBox_Port.Text};Username={usernameTextBox.Text};Password={passwordTextBox.Text};";
+                    string connectionString = new Npgsql.NpgsqlConnectionStringBuilder { ["Host"] = serverNameTextBox.Text, ["Port"] = textBox_Port.Text, ["Username"] = usernameTextBox.Text, ["Password"] = passwordTextBox.Text, ["Database"] = textBox_database.Text }.ConnectionString;
                     using (var conn = new Npgsql.NpgsqlConnection(connectionString))
                     {
                         conn.Open();
@@ -111,7 +113,7 @@ namespace DB_Health_Gen
                     {
                         command.Parameters.AddWithValue("@name", serverNameTextBox.Text);
                         command.Parameters.AddWithValue("@username", usernameTextBox.Text);
-                        command.Parameters.AddWithValue("@password", passwordTextBox.Text);
+                        command.Parameters.AddWithValue("@password", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(passwordTextBox.Text), null, DataProtectionScope.CurrentUser)));
                         command.Parameters.AddWithValue("@server_type", engineType); // Save the database engine type
                         command.Parameters.AddWithValue("@Port", port_database.ToString());                       
                         command.ExecuteNonQuery();
@@ -152,7 +154,7 @@ namespace DB_Health_Gen
             this.Font = new Font("Segoe UI", 10);            // modern font
 
             // Apply to existing buttons
-            foreach (Control ctrl in this.Controls)
+            foreach (Control ctrl in panel1.Controls)
             {
                 if (ctrl is Button btn)
                 {

@@ -62,6 +62,7 @@ namespace DB_Health_Gen
                 command.Parameters.AddWithValue("@value", Value);
                 command.ExecuteNonQuery();
             }
+            dbConnection.Close();
 
         }
         public void FormthemeSettings()
@@ -70,7 +71,7 @@ namespace DB_Health_Gen
             this.ForeColor = Color.FromArgb(32, 32, 32);
             this.Font = new Font("Segoe UI", 10);
 
-            foreach (Control ctrl in this.Controls)
+            foreach (Control ctrl in panel1.Controls)
             {
                 if (ctrl is Button btn)
                 {
