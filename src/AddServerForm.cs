@@ -98,13 +98,13 @@ namespace DB_Health_Gen
                 }
                 else
                 {
-                    MessageBox.Show("Please select a database type (SQL Server or MySQL).", "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    MessageBox.Show("Please select a database type (SQL Server or MySQL).", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
 
-                string port_database = textBox_Port.Text.ToString();
+                string port_database = textBox_Port.Text;
                 if (radioButtonpostgres.Checked)
-                    port_database = port_database + ";Database= "+textBox_database.Text.ToString();
+                    port_database = port_database + ";Database= "+textBox_database.Text;
                 // If connection succeeds, insert into SQLite
                 if (connectionSuccess)
                 {
@@ -115,7 +115,7 @@ namespace DB_Health_Gen
                         command.Parameters.AddWithValue("@username", usernameTextBox.Text);
                         command.Parameters.AddWithValue("@password", Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(passwordTextBox.Text), null, DataProtectionScope.CurrentUser)));
                         command.Parameters.AddWithValue("@server_type", engineType); // Save the database engine type
-                        command.Parameters.AddWithValue("@Port", port_database.ToString());                       
+                        command.Parameters.AddWithValue("@Port", port_database);                       
                         command.ExecuteNonQuery();
                     }
 

@@ -45,7 +45,7 @@ namespace DB_Health_Gen
             {
                 folderTextBox.Text += "\\";
             }
-            Update_App_Settings(dbConnection, "EXCEL_RPT_PATH",  folderTextBox.Text.ToString());
+            Update_App_Settings(dbConnection, "EXCEL_RPT_PATH",  folderTextBox.Text);
         }
 
         private static void Update_App_Settings(SQLiteConnection dbConnection, string name, string Value)
