@@ -23,7 +23,7 @@ namespace DB_Health_Gen
         private TextBox serverNameTextBox;
         private Label label3;
         private Label label2;
-        private Label labelServerNAme;
+        private Label labelServerName;
         private Button cancelButton;
         private Button submitButton;
         private GroupBox groupBox1;
@@ -202,11 +202,11 @@ namespace DB_Health_Gen
 
         }
 
-        private void radioButtonpostgres_CheckedChanged(object sender, EventArgs e)
+        private void radioButtonpostgres_Click(object sender, EventArgs e)
         {
-            Postgres_Monitor_Extn_Requirement pqs = new Postgres_Monitor_Extn_Requirement();            
-            pqs.TopMost = true;
-            pqs.ShowDialog();
+            Postgres_Monitor_Extn_Requirement requirementForm = new Postgres_Monitor_Extn_Requirement();            
+            requirementForm.TopMost = true;
+            requirementForm.ShowDialog();
         }
 
         protected override void Dispose(bool disposing)
@@ -238,7 +238,7 @@ namespace DB_Health_Gen
             this.serverNameTextBox = new TextBox();
             this.label3 = new Label();
             this.label2 = new Label();
-            this.labelServerNAme = new Label();
+            this.labelServerName = new Label();
             this.panel1.SuspendLayout();
             this.panel_db_property.SuspendLayout();
             this.groupBox1.SuspendLayout();
@@ -258,7 +258,7 @@ namespace DB_Health_Gen
             this.panel1.Controls.Add(this.serverNameTextBox);
             this.panel1.Controls.Add(this.label3);
             this.panel1.Controls.Add(this.label2);
-            this.panel1.Controls.Add(this.labelServerNAme);
+            this.panel1.Controls.Add(this.labelServerName);
             this.panel1.Location = new Point(13, 13);
             this.panel1.Name = "panel1";
             this.panel1.Size = new Size(775, 425);
@@ -328,7 +328,7 @@ namespace DB_Health_Gen
             this.radioButtonpostgres.Text = "PostgreSQL";
             this.radioButtonpostgres.UseVisualStyleBackColor = true;
             this.radioButtonpostgres.CheckedChanged += new EventHandler(this.radioButtonSQLServer_CheckedChanged);
-            this.radioButtonpostgres.Click += new EventHandler(this.radioButtonpostgres_CheckedChanged);
+            this.radioButtonpostgres.Click += new EventHandler(this.radioButtonpostgres_Click);
             // 
             // radioButtonSQLServer
             // 
@@ -423,14 +423,14 @@ namespace DB_Health_Gen
             this.label2.TabIndex = 1;
             this.label2.Text = "User Name";
             // 
-            // labelServerNAme
+            // labelServerName
             // 
-            this.labelServerNAme.AutoSize = true;
-            this.labelServerNAme.Location = new Point(109, 80);
-            this.labelServerNAme.Name = "labelServerNAme";
-            this.labelServerNAme.Size = new Size(91, 17);
-            this.labelServerNAme.TabIndex = 0;
-            this.labelServerNAme.Text = "Server Name";
+            this.labelServerName.AutoSize = true;
+            this.labelServerName.Location = new Point(109, 80);
+            this.labelServerName.Name = "labelServerName";
+            this.labelServerName.Size = new Size(91, 17);
+            this.labelServerName.TabIndex = 0;
+            this.labelServerName.Text = "Server Name";
             // 
             // AddServerForm
             // 
