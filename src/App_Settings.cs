@@ -15,7 +15,7 @@ namespace DB_Health_Gen
         private Label label1;
         private FolderBrowserDialog folderBrowserDialog1;
         private TextBox folderTextBox;
-        private Button button1;
+        private Button button_browse;
         private Button button_saveData;
         private Label label2;
 
@@ -26,7 +26,7 @@ namespace DB_Health_Gen
             FormthemeSettings();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void button_browse_Click(object sender, EventArgs e)
         {
             using (FolderBrowserDialog folderDialog = new FolderBrowserDialog())
             {
@@ -100,7 +100,7 @@ namespace DB_Health_Gen
             this.panel1 = new Panel();
             this.label2 = new Label();
             this.button_saveData = new Button();
-            this.button1 = new Button();
+            this.button_browse = new Button();
             this.folderTextBox = new TextBox();
             this.label1 = new Label();
             this.folderBrowserDialog1 = new FolderBrowserDialog();
@@ -111,7 +111,7 @@ namespace DB_Health_Gen
             // 
             this.panel1.Controls.Add(this.label2);
             this.panel1.Controls.Add(this.button_saveData);
-            this.panel1.Controls.Add(this.button1);
+            this.panel1.Controls.Add(this.button_browse);
             this.panel1.Controls.Add(this.folderTextBox);
             this.panel1.Controls.Add(this.label1);
             this.panel1.Location = new Point(9, 10);
@@ -140,16 +140,16 @@ namespace DB_Health_Gen
             this.button_saveData.UseVisualStyleBackColor = true;
             this.button_saveData.Click += new EventHandler(this.button_saveData_Click);
             // 
-            // button1
+            // button_browse
             // 
-            this.button1.Location = new Point(426, 44);
-            this.button1.Margin = new Padding(2, 2, 2, 2);
-            this.button1.Name = "button1";
-            this.button1.Size = new Size(108, 19);
-            this.button1.TabIndex = 3;
-            this.button1.Text = "Browse Directory";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.button1_Click);
+            this.button_browse.Location = new Point(426, 44);
+            this.button_browse.Margin = new Padding(2, 2, 2, 2);
+            this.button_browse.Name = "button_browse";
+            this.button_browse.Size = new Size(108, 19);
+            this.button_browse.TabIndex = 3;
+            this.button_browse.Text = "Browse Directory";
+            this.button_browse.UseVisualStyleBackColor = true;
+            this.button_browse.Click += new EventHandler(this.button_browse_Click);
             // 
             // folderTextBox
             // 
